@@ -10,6 +10,7 @@ using IvyFEM;
 using IvyFEM.Lapack;
 using IvyFEM.Fields.InductionField;
 using IvyFEM.MathExLib;
+using IvyFEMApp4HWaveguide;
 
 namespace IvyFEMApp4PhotonicBandGap
 {
