@@ -345,9 +345,7 @@ namespace IvyFEM {
 		}
 
 		public bool IsPointInLoop(uint loopId, Vector2d pt) {
-			IList<IList<Vector2d>> polygons = GetLoopPolygons(loopId);
-			return GeometryUtils.IsPointInPolygon(pt, polygons[0]) &&
-				!polygons.Skip(1).Any(polygon => GeometryUtils.IsPointInPolygon(pt, polygon));
+			return GeometryUtils.IsPointInPolygonWithHoles(pt, GetLoopPolygons(loopId));
 		}
 
 		/// <summary>

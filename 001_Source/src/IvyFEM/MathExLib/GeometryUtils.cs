@@ -73,6 +73,21 @@ namespace IvyFEM.MathExLib {
 		}
 
 		/// <summary>
+		/// 点が多角形[0]の中にあり、穴 (多角形[1]～) の中にないか
+		/// </summary>
+		public static bool IsPointInPolygonWithHoles(Vector2d p, IList<IList<Vector2d>> polygons) {
+			if (!IsPointInPolygon(p, polygons[0])) {
+				return false;
+			}
+			for (int i = 1; i < polygons.Count; i++) {
+				if (IsPointInPolygon(p, polygons[i])) {
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// 弦v1→v2の円弧の中心。isLeftのとき円弧は左側に膨らみ、中心は反対側の、弦の中点から distRatio×弦の長さ の位置
 		/// </summary>
 		public static Vector2d GetArcCenter(Vector2d v1, Vector2d v2, bool isLeft, double distRatio) {
