@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using OpenTK;
@@ -367,7 +366,7 @@ namespace IvyFEM {
 		public void Write(TextWriter writer) {
 			writer.WriteLine("Vertices {0} {1}", Vertexs.Count, NextVertexId);
 			foreach (var pair in Vertexs) {
-				writer.WriteLine("{0} {1} {2}", pair.Key, ToText(pair.Value.X), ToText(pair.Value.Y));
+				writer.WriteLine("{0} {1} {2}", pair.Key, IOUtils.ToText(pair.Value.X), IOUtils.ToText(pair.Value.Y));
 			}
 			writer.WriteLine("Edges {0} {1}", Edges.Count, NextEdgeId);
 			foreach (var pair in Edges) {
@@ -375,7 +374,7 @@ namespace IvyFEM {
 				double distRatio;
 				pair.Value.GetCurveArc(out isLeft, out distRatio);
 				writer.WriteLine("{0} {1} {2} {3} {4} {5}", pair.Key, pair.Value.V1, pair.Value.V2,
-					(int)pair.Value.CurveType, isLeft ? 1 : 0, ToText(distRatio));
+					(int)pair.Value.CurveType, isLeft ? 1 : 0, IOUtils.ToText(distRatio));
 			}
 			writer.WriteLine("Loops {0} {1}", Loops.Count, NextLoopId);
 			foreach (var pair in Loops) {
@@ -390,29 +389,29 @@ namespace IvyFEM {
 		/// </summary>
 		public void Read(TextReader reader) {
 			Clear();
-			string[] tokens = ReadTokens(reader, "Vertices");
+			string[] tokens = IOUtils.ReadTokens(reader, "Vertices");
 			int count = int.Parse(tokens[1]);
 			NextVertexId = uint.Parse(tokens[2]);
 			for (int i = 0; i < count; i++) {
-				tokens = ReadTokens(reader, null);
-				Vertexs.Add(uint.Parse(tokens[0]), new Vector2d(ToDouble(tokens[1]), ToDouble(tokens[2])));
+				tokens = IOUtils.ReadTokens(reader, null);
+				Vertexs.Add(uint.Parse(tokens[0]), new Vector2d(IOUtils.ToDouble(tokens[1]), IOUtils.ToDouble(tokens[2])));
 			}
-			tokens = ReadTokens(reader, "Edges");
+			tokens = IOUtils.ReadTokens(reader, "Edges");
 			count = int.Parse(tokens[1]);
 			NextEdgeId = uint.Parse(tokens[2]);
 			for (int i = 0; i < count; i++) {
-				tokens = ReadTokens(reader, null);
+				tokens = IOUtils.ReadTokens(reader, null);
 				Edge2D edge = new Edge2D(this, uint.Parse(tokens[1]), uint.Parse(tokens[2]));
 				if ((CurveType)int.Parse(tokens[3]) == CurveType.Arc) {
-					edge.SetCurveArcNoUpdate(tokens[4] == "1", ToDouble(tokens[5]));
+					edge.SetCurveArcNoUpdate(tokens[4] == "1", IOUtils.ToDouble(tokens[5]));
 				}
 				Edges.Add(uint.Parse(tokens[0]), edge);
 			}
-			tokens = ReadTokens(reader, "Loops");
+			tokens = IOUtils.ReadTokens(reader, "Loops");
 			count = int.Parse(tokens[1]);
 			NextLoopId = uint.Parse(tokens[2]);
 			for (int i = 0; i < count; i++) {
-				tokens = ReadTokens(reader, null);
+				tokens = IOUtils.ReadTokens(reader, null);
 				var cycles = new List<List<(uint EdgeId, bool IsSameDir)>>();
 				int index = 2;
 				for (int c = int.Parse(tokens[1]); c > 0; c--) {
@@ -422,26 +421,6 @@ namespace IvyFEM {
 				}
 				Loops.Add(uint.Parse(tokens[0]), cycles);
 			}
-		}
-
-		private static string[] ReadTokens(TextReader reader, string name) {
-			string line = reader.ReadLine();
-			if (line == null) {
-				throw new EndOfStreamException();
-			}
-			string[] tokens = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (name != null && (tokens.Length < 3 || tokens[0] != name)) {
-				throw new FormatException(line);
-			}
-			return tokens;
-		}
-
-		private static string ToText(double value) {
-			return value.ToString("R", CultureInfo.InvariantCulture);
-		}
-
-		private static double ToDouble(string s) {
-			return double.Parse(s, CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Numerics;
@@ -31,12 +30,12 @@ namespace IvyFEMApp4HWaveguide {
 					sw.WriteLine("IncidentPortNo {0}", cadDesign.IncidentPortNo);
 					sw.WriteLine("Materials {0}", cadDesign.Materials.Count);
 					foreach (MaterialInfo material in cadDesign.Materials) {
-						sw.WriteLine("{0} {1} {2} {3}", ToText(material.Epsilon), ToText(material.Mu), material.BackColor.ToArgb(), material.Title);
+						sw.WriteLine("{0} {1} {2} {3}", IOUtils.ToText(material.Epsilon), IOUtils.ToText(material.Mu), material.BackColor.ToArgb(), material.Title);
 					}
 					sw.WriteLine("SelectedMaterialIndex {0}", cadDesign.SelectedMaterialIndex);
-					sw.WriteLine("Solver {0} {1} {2} {3} {4} {5} {6}", ToText(solver.MeshLenRatio), (int)solver.WaveguideAndModeType,
-						ToText(solver.WaveguideWidthForEPlane), ToText(solver.StartNormalizedFreq), ToText(solver.EndNormalizedFreq),
-						ToText(solver.FreqDelta), solver.IsSMatrixLogShow ? 1 : 0);
+					sw.WriteLine("Solver {0} {1} {2} {3} {4} {5} {6}", IOUtils.ToText(solver.MeshLenRatio), (int)solver.WaveguideAndModeType,
+						IOUtils.ToText(solver.WaveguideWidthForEPlane), IOUtils.ToText(solver.StartNormalizedFreq), IOUtils.ToText(solver.EndNormalizedFreq),
+						IOUtils.ToText(solver.FreqDelta), solver.IsSMatrixLogShow ? 1 : 0);
 				}
 				return true;
 			} catch (Exception) {
@@ -55,29 +54,29 @@ namespace IvyFEMApp4HWaveguide {
 					}
 					cadDesign.Init();
 					cadDesign.Cad2D.Read(sr);
-					for (int i = int.Parse(ReadTokens(sr, "LoopInfos")[1]); i > 0; i--) {
-						string[] tokens = ReadTokens(sr, null);
+					for (int i = int.Parse(IOUtils.ReadTokens(sr, "LoopInfos")[1]); i > 0; i--) {
+						string[] tokens = IOUtils.ReadTokens(sr, null);
 						cadDesign.LoopInfos.Add(new LoopInfo(uint.Parse(tokens[0]), int.Parse(tokens[1])));
 					}
-					for (int i = int.Parse(ReadTokens(sr, "Ports")[1]); i > 0; i--) {
+					for (int i = int.Parse(IOUtils.ReadTokens(sr, "Ports")[1]); i > 0; i--) {
 						EdgeCollection port = new EdgeCollection();
-						foreach (string token in ReadTokens(sr, null)) {
+						foreach (string token in IOUtils.ReadTokens(sr, null)) {
 							port.EdgeIds.Add(uint.Parse(token));
 						}
 						cadDesign.PortEdgeCollectionList.Add(port);
 					}
-					cadDesign.IncidentPortNo = int.Parse(ReadTokens(sr, "IncidentPortNo")[1]);
-					for (int i = int.Parse(ReadTokens(sr, "Materials")[1]); i > 0; i--) {
+					cadDesign.IncidentPortNo = int.Parse(IOUtils.ReadTokens(sr, "IncidentPortNo")[1]);
+					for (int i = int.Parse(IOUtils.ReadTokens(sr, "Materials")[1]); i > 0; i--) {
 						string[] tokens = sr.ReadLine().Split(new char[] { ' ' }, 4);
-						cadDesign.Materials.Add(new MaterialInfo(ToDouble(tokens[0]), ToDouble(tokens[1]), tokens.Length > 3 ? tokens[3] : "",
+						cadDesign.Materials.Add(new MaterialInfo(IOUtils.ToDouble(tokens[0]), IOUtils.ToDouble(tokens[1]), tokens.Length > 3 ? tokens[3] : "",
 							System.Drawing.Color.FromArgb(int.Parse(tokens[2]))));
 					}
-					cadDesign.SelectedMaterialIndex = int.Parse(ReadTokens(sr, "SelectedMaterialIndex")[1]);
-					string[] settings = ReadTokens(sr, "Solver");
-					solver.MeshLenRatio = ToDouble(settings[1]);
+					cadDesign.SelectedMaterialIndex = int.Parse(IOUtils.ReadTokens(sr, "SelectedMaterialIndex")[1]);
+					string[] settings = IOUtils.ReadTokens(sr, "Solver");
+					solver.MeshLenRatio = IOUtils.ToDouble(settings[1]);
 					solver.WaveguideAndModeType = (WaveguideAndModeType)int.Parse(settings[2]);
-					solver.WaveguideWidthForEPlane = ToDouble(settings[3]);
-					solver.SetNormalizedFreqRange(ToDouble(settings[4]), ToDouble(settings[5]), ToDouble(settings[6]));
+					solver.WaveguideWidthForEPlane = IOUtils.ToDouble(settings[3]);
+					solver.SetNormalizedFreqRange(IOUtils.ToDouble(settings[4]), IOUtils.ToDouble(settings[5]), IOUtils.ToDouble(settings[6]));
 					solver.IsSMatrixLogShow = settings[7] == "1";
 				}
 				return true;
@@ -102,7 +101,7 @@ namespace IvyFEMApp4HWaveguide {
 		public static void DatSaveToFile(string filename, Solver solver, int freqIndex,
 			Complex[] Ez, Complex[][] S, IList<Complex[]> betass, IList<Complex[][]> EzEVecss) {
 			using (StreamWriter sw = new StreamWriter(GetDatFileName(filename, freqIndex))) {
-				sw.WriteLine("Freq {0} {1}", freqIndex, ToText(solver.GetNormalizedFreq(freqIndex)));
+				sw.WriteLine("Freq {0} {1}", freqIndex, IOUtils.ToText(solver.GetNormalizedFreq(freqIndex)));
 				WriteValues(sw, Ez);
 				sw.WriteLine("Ports {0}", S.Length);
 				for (int k = 0; k < S.Length; k++) {
@@ -128,13 +127,13 @@ namespace IvyFEMApp4HWaveguide {
 			EzEVecss = new List<Complex[][]>();
 			try {
 				using (StreamReader sr = new StreamReader(GetDatFileName(filename, freqIndex))) {
-					ReadTokens(sr, "Freq");
+					IOUtils.ReadTokens(sr, "Freq");
 					Ez = ReadValues(sr);
-					S = new Complex[int.Parse(ReadTokens(sr, "Ports")[1])][];
+					S = new Complex[int.Parse(IOUtils.ReadTokens(sr, "Ports")[1])][];
 					for (int k = 0; k < S.Length; k++) {
 						S[k] = ReadValues(sr);
 						betass.Add(ReadValues(sr));
-						EzEVecss.Add(Enumerable.Range(0, int.Parse(ReadTokens(sr, "Modes")[1])).Select(i => ReadValues(sr)).ToArray());
+						EzEVecss.Add(Enumerable.Range(0, int.Parse(IOUtils.ReadTokens(sr, "Modes")[1])).Select(i => ReadValues(sr)).ToArray());
 					}
 				}
 				return true;
@@ -167,7 +166,7 @@ namespace IvyFEMApp4HWaveguide {
 			using (StreamWriter sw = new StreamWriter(filename)) {
 				sw.WriteLine("Vertices {0}", mesh.Vertices.Count);
 				foreach (OpenTK.Vector2d p in mesh.Vertices) {
-					sw.WriteLine("{0} {1}", ToText(p.X), ToText(p.Y));
+					sw.WriteLine("{0} {1}", IOUtils.ToText(p.X), IOUtils.ToText(p.Y));
 				}
 				sw.WriteLine("Triangles {0}", mesh.Triangles.Count);
 				for (int i = 0; i < mesh.Triangles.Count; i++) {
@@ -187,34 +186,18 @@ namespace IvyFEMApp4HWaveguide {
 			using (StreamWriter sw = new StreamWriter(filename)) {
 				sw.WriteLine("Nodes {0}", world.Mesh.Vertices.Count);
 				foreach (OpenTK.Vector2d p in world.Mesh.Vertices) {
-					sw.WriteLine("{0} {1}", ToText(p.X), ToText(p.Y));
+					sw.WriteLine("{0} {1}", IOUtils.ToText(p.X), IOUtils.ToText(p.Y));
 				}
 			}
 		}
 
 		private static void WriteValues(StreamWriter sw, Complex[] values) {
-			sw.WriteLine("{0} {1}", values.Length, string.Join(" ", values.Select(x => ToText(x.Real) + " " + ToText(x.Imaginary))));
+			sw.WriteLine("{0} {1}", values.Length, string.Join(" ", values.Select(x => IOUtils.ToText(x.Real) + " " + IOUtils.ToText(x.Imaginary))));
 		}
 
 		private static Complex[] ReadValues(StreamReader sr) {
-			string[] tokens = ReadTokens(sr, null);
-			return Enumerable.Range(0, int.Parse(tokens[0])).Select(i => new Complex(ToDouble(tokens[1 + 2 * i]), ToDouble(tokens[2 + 2 * i]))).ToArray();
-		}
-
-		private static string[] ReadTokens(StreamReader sr, string name) {
-			string[] tokens = sr.ReadLine().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (name != null && tokens[0] != name) {
-				throw new FormatException(name);
-			}
-			return tokens;
-		}
-
-		private static string ToText(double value) {
-			return value.ToString("R", CultureInfo.InvariantCulture);
-		}
-
-		private static double ToDouble(string s) {
-			return double.Parse(s, CultureInfo.InvariantCulture);
+			string[] tokens = IOUtils.ReadTokens(sr, null);
+			return Enumerable.Range(0, int.Parse(tokens[0])).Select(i => new Complex(IOUtils.ToDouble(tokens[1 + 2 * i]), IOUtils.ToDouble(tokens[2 + 2 * i]))).ToArray();
 		}
 	}
 }
