@@ -30,6 +30,8 @@ namespace IvyFEMTests {
 			Assert.True(band2Min > band1Max);
 			Assert.InRange(band1Max, 0.28, 0.46);
 			Assert.InRange(band2Min, 0.28, 0.46);
+			double[] field = solver.LowestBandField.Select(x => x.Magnitude).ToArray();
+			Assert.True(field.Max() > 2 * field.Min());
 
 			solver.IsTMMode = true;
 			solver.CalcBands();

@@ -70,7 +70,7 @@ namespace IvyFEMApp4PhotonicBandGap
         public IList<double[]> Bands { get; } = new List<double[]>();
 
         /// <summary>
-        /// 最後の波数ベクトルの最も低いバンドの界 (メッシュの頂点の値)
+        /// 最も低いバンドが最も高くなる波数ベクトル (バンド1の上端) での、そのバンドの界 (メッシュの頂点の値)
         /// </summary>
         public Complex[] LowestBandField { get; private set; } = null;
 
@@ -146,6 +146,7 @@ namespace IvyFEMApp4PhotonicBandGap
                 }
             }
 
+            double lowestBandMax = -1.0;
             foreach (Vector2d k in ks)
             {
                 Complex[] phases = shifts.Select(shift => Complex.Exp(-Complex.ImaginaryOne * Vector2d.Dot(k, shift))).ToArray();
@@ -164,7 +165,11 @@ namespace IvyFEMApp4PhotonicBandGap
                 Complex[][] evecs;
                 MatrixFunctions.SolveGeneralizedHermitianEigen(Kr, Mr, out evals, out evecs);
                 this.Bands.Add(evals.Take(BandCount).Select(ev => Math.Sqrt(Math.Max(ev, 0.0)) / (2.0 * Math.PI)).ToArray());
-                this.LowestBandField = Enumerable.Range(0, n).Select(i => phases[i] * evecs[0][reduced[masters[i]]]).ToArray();
+                if (this.Bands[this.Bands.Count - 1][0] > lowestBandMax)
+                {
+                    lowestBandMax = this.Bands[this.Bands.Count - 1][0];
+                    this.LowestBandField = Enumerable.Range(0, n).Select(i => phases[i] * evecs[0][reduced[masters[i]]]).ToArray();
+                }
             }
         }
 
