@@ -129,6 +129,8 @@ namespace IvyFEMTests {
 			Assert.Equal(2, Design.IncidentPortNo);
 			Clicks(Design, Mode.Port, 75, 50);
 			Assert.Single(Design.PortEdgeCollectionList);
+			// 前のポートがなくなれば入射ポートの番号も1つ前へ
+			Assert.Equal(1, Design.IncidentPortNo);
 		}
 
 		[Fact]

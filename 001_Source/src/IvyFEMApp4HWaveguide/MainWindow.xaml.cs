@@ -133,9 +133,11 @@ namespace IvyFEMApp4HWaveguide
       if (needUpdate)
       {
         var rslt = System.Windows.MessageBox.Show("アップデートがあります。更新しますか？", "", MessageBoxButton.YesNo, MessageBoxImage.Question);
-        if (rslt == MessageBoxResult.Yes)
+        if (rslt == MessageBoxResult.Yes &&
+            Uri.TryCreate(curUrl, UriKind.Absolute, out Uri curUri) &&
+            (curUri.Scheme == Uri.UriSchemeHttp || curUri.Scheme == Uri.UriSchemeHttps))
         {
-          System.Diagnostics.Process.Start(curUrl);
+          System.Diagnostics.Process.Start(curUri.AbsoluteUri);
           result = true;
         }
       }
@@ -311,11 +313,6 @@ namespace IvyFEMApp4HWaveguide
         return;
       }
 
-      this.IsDirty = false;
-
-      // 初期化
-      this.CadDesign.Init();
-
       // 読み込む
       string filename = fdlg.FileName;
       CadDesign2D design = new CadDesign2D(this.GLControl, this.CadDesign.BackgroundWidth, this.CadDesign.BackgroundHeight);
@@ -328,6 +325,10 @@ namespace IvyFEMApp4HWaveguide
       }
       else
       {
+        this.IsDirty = false;
+
+        // 初期化
+        this.CadDesign.Init();
         this.CadDesign.Copy(design);
         this.Solver.Copy(sol);
         this.IvyFileName = filename;

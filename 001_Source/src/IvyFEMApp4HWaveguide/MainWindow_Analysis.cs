@@ -252,6 +252,13 @@ namespace IvyFEMApp4HWaveguide
       sFreq = window.SFreq;
       eFreq = window.EFreq;
       fDelta = window.FreqDelta;
+      if (meshLenRatio == this.Solver.MeshLenRatio && type == this.Solver.WaveguideAndModeType &&
+          ePlaneWidth == this.Solver.WaveguideWidthForEPlane && sFreq == this.Solver.StartNormalizedFreq &&
+          eFreq == this.Solver.EndNormalizedFreq && fDelta == this.Solver.FreqDelta)
+      {
+        // 変更なし: 計算結果は残す
+        return;
+      }
       this.Solver.MeshLenRatio = meshLenRatio;
       this.Solver.WaveguideAndModeType = type;
       this.Solver.WaveguideWidthForEPlane = ePlaneWidth;

@@ -88,7 +88,7 @@ namespace IvyFEMApp4HWaveguide {
 			}
 
 			string updateVer1st = lines[0];
-			Match ver1st = Regex.Match(updateVer1st, @"^\d*\.\d*\.\d\.\d$");
+			Match ver1st = Regex.Match(updateVer1st, @"^\d*\.\d*\.\d+\.\d+$");
 			if (ver1st.Success) {
 				updateVer = updateVer1st;
 			}

@@ -403,6 +403,10 @@ namespace IvyFEMProtoApp {
 					port.EdgeIds.Remove(edgeId);
 				}
 				if (port.EdgeIds.Count == 0) {
+					// 入射ポートより前のポートがなくなれば入射ポートの番号も詰める
+					if (IncidentPortNo > PortEdgeCollectionList.IndexOf(port) + 1) {
+						IncidentPortNo--;
+					}
 					PortEdgeCollectionList.Remove(port);
 				}
 			}
