@@ -387,7 +387,16 @@ namespace IvyFEMApp4PhotonicBandGap
             this.DrawWindow1.Top = this.ChartWindow1.Top + this.ChartWindow1.Height;
             this.DrawWindow1.Show();
 
-            this.GetDataFromGui();
+            try
+            {
+                this.GetDataFromGui();
+            }
+            catch (Exception ex)
+            {
+                // 数値でない入力
+                MessageBox.Show(ex.Message);
+                return;
+            }
 
             if (LatticeType == LatticeType.SquareLattice)
             {
