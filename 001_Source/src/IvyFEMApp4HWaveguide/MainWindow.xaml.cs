@@ -336,7 +336,7 @@ namespace IvyFEMApp4HWaveguide
 
         // 図形描画
         this.GLControl.MakeCurrent();     // OpenGLの設定
-        this.CadDesign.InvokeCadOperation();
+        this.CadDesign.InitUndoRedo();     // 前の設計に戻れないよう、Undoの記録は開いた設計から
         this.CadDesign.RefreshDrawerAry();
         this.GLControl.Invalidate();
         this.GLControl.Update();
