@@ -276,7 +276,7 @@ namespace IvyFEMApp4HWaveguide
       // 初期化
       this.CadDesign.Init();
       InitMaterials(this.CadDesign.Materials);
-      this.CadDesign.SelectedMaterialIndex = 1;       // 「真空」を選択状態に
+      this.CadDesign.SelectedMaterialIndex = MaterialInfo.VacuumMaterialIndex;       // 「真空」を選択状態に
       this.CadDesign.InitUndoRedo();
       SetupDesignTabEnableControls();
 

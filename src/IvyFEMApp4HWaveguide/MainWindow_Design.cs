@@ -35,7 +35,7 @@ namespace IvyFEMApp4HWaveguide
       this.CadDesign.ShowProperty += CadDesign_ShowProperty;
       this.CadDesign.CadMode = CadDesign2DBase.CadModeType.None;
       InitMaterials(this.CadDesign.Materials);
-      this.CadDesign.SelectedMaterialIndex = 1;       // 「真空」を選択状態に
+      this.CadDesign.SelectedMaterialIndex = MaterialInfo.VacuumMaterialIndex;       // 「真空」を選択状態に
       this.CadDesign.InitUndoRedo();
       this.SetupDesignTabEnableControls();
 
