@@ -181,7 +181,6 @@ namespace IvyFEMApp4HWaveguide
 
     private void CadDesign_Change(object sender, CadDesign2D.ChangeEventArgs e)
     {
-      CadDesign2D.CadModeType prevCadMode = e.PrevCadMode;
       this.SetupDesignTabEnableControls();
       this.DatFileClear();
     }
