@@ -161,11 +161,11 @@ namespace IvyFEMApp4PhotonicBandGap
             bool needExit = false;
 
             string url = CheckAppUpdateUrl + IvyFEMProtoApp.Utils.MakeTimeParameterForUrl();
-            bool isSucceeded = AppLicenseAndUpdate.CheckAppUpdate(
+            bool needUpdate = AppLicenseAndUpdate.CheckAppUpdate(
                 url, out string latestVersion, out string downloadUrl);
-            if (isSucceeded)
+            if (needUpdate)
             {
-                // 正しく通信できた
+                // アップデートがある
                 MessageBoxResult result = MessageBox.Show("アップデートがあります。更新しますか？", "",
                     MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (result == MessageBoxResult.Yes)
